@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -8,13 +7,6 @@ namespace DocUpdate.Tests
 {
     public class ProgramTests
     {
-        /// <summary>Runs Program.Init as Main does, with the given arguments.</summary>
-        internal static bool Init(params string[] lsArgs)
-        {
-            MethodInfo miInit = typeof(Program).GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static);
-            return (bool)miInit.Invoke(null, new object[] { lsArgs });
-        }
-
         [Fact]
         public void StartOpensTheWindowOnTheContextGivenAsArgument()
         {
@@ -23,7 +15,7 @@ namespace DocUpdate.Tests
                 tf.WriteConfig("configFileLanguage;lang-eng.conf");
                 tf.Write("contexts.conf", "Docs;docs.conf", "Other;docs.conf");
 
-                Assert.True(Init("1"));
+                Assert.True(TestFolder.Init("1"));
                 using (Form1 fMain = new Form1())
                 {
                     Assert.Equal("DocUpdate - Other - 0 document", fMain.Text);
@@ -45,7 +37,7 @@ namespace DocUpdate.Tests
                 tf.Write("hidden-files.conf", "^~;\\.TMP$", "\\.bak$");
                 tf.Write("owners.conf", "HOST\\user;User Name");
 
-                Assert.True(Init());
+                Assert.True(TestFolder.Init());
 
                 Assert.Equal(new[] { "Relative", "ctx-var\\var.conf", "0-0-1 0:0:0" }, Form1.lsCategory[0]);
                 Assert.Equal("C:\\a.conf", Form1.lsCategory[1][1]);

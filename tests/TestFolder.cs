@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -45,6 +46,13 @@ namespace DocUpdate.Tests
             Write("hidden-files.conf");
             Write("owners.conf");
             Directory.CreateDirectory(Path.Combine(sDir, "docs"));
+        }
+
+        /// <summary>Runs Program.Init on the folder's configuration, as Main does.</summary>
+        public static bool Init(params string[] lsArgs)
+        {
+            MethodInfo miInit = typeof(Program).GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static);
+            return (bool)miInit.Invoke(null, new object[] { lsArgs });
         }
 
         public void Dispose()
