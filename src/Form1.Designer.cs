@@ -47,7 +47,7 @@ namespace DocUpdate
             this.dgvResult.Name = "dgvResult";
             this.dgvResult.ReadOnly = true;
             this.dgvResult.RowHeadersWidth = 20;
-            this.dgvResult.RowTemplate.Height = 15;
+            this.dgvResult.RowTemplate.Height = 18;
             this.dgvResult.Size = new System.Drawing.Size(494, 436);
             this.dgvResult.TabIndex = 1;
             this.dgvResult.TabStop = false;
@@ -96,7 +96,7 @@ namespace DocUpdate
             // 
             this.bttSearchAgain.Location = new System.Drawing.Point(420, 32);
             this.bttSearchAgain.Name = "bttSearchAgain";
-            this.bttSearchAgain.Size = new System.Drawing.Size(75, 19);
+            this.bttSearchAgain.Size = new System.Drawing.Size(75, 21);
             this.bttSearchAgain.TabIndex = 7;
             this.bttSearchAgain.TabStop = false;
             this.bttSearchAgain.Text = "<undefined>";
