@@ -11,7 +11,8 @@ namespace DocUpdate
     {
         public static FileSecurity GetAccessControl(string sPath)
         {
-            return new FileSecurity(new Mono.Unix.UnixFileInfo(sPath).OwnerUserId);
+            // Mono.Posix does not map backslashes as MONO_IOMAP does for System.IO
+            return new FileSecurity(new Mono.Unix.UnixFileInfo(sPath.Replace('\\', '/')).OwnerUserId);
         }
 
         public static FileAttributes GetAttributes(string sPath)
