@@ -442,6 +442,7 @@ namespace DocUpdate
                     if (sStored.ToLower().Contains(sToFind))
                     {
                         bNotFound = false;
+                        dgvResult.ClearSelection();
                         dgvResult[1, i].Selected = true;
                         break;
                     }

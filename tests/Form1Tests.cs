@@ -49,24 +49,29 @@ namespace DocUpdate.Tests
         }
 
         [Fact]
-        public void SearchAgainSelectsTheNextRowWhoseNameHoldsTheText()
+        public void EnterThenSearchAgainWalksThroughTheRowsWhoseNameHoldsTheText()
         {
             using (TestFolder tf = new TestFolder())
             {
                 tf.WriteConfig("configFileLanguage;lang-eng.conf");
-                WriteFiles(tf, "report-3.txt", "notes.txt", "Report-1.txt", "report-0.txt");
+                WriteFiles(tf, "report-3.txt", "notes.txt", "Report-1.txt", "report-0.txt", "last.txt");
                 Assert.True(TestFolder.Init());
 
                 using (Form1 fMain = new Form1())
                 {
                     fMain.Show();
                     DataGridView dgvResult = (DataGridView)fMain.Controls["dgvResult"];
-                    dgvResult.CurrentCell = dgvResult[1, 0];
+                    TextBox tbxSearch = (TextBox)fMain.Controls["tbxSearch"];
+                    Button bttSearchAgain = (Button)fMain.Controls["bttSearchAgain"];
 
-                    fMain.Controls["tbxSearch"].Text = "REPORT";
-                    ((Button)fMain.Controls["bttSearchAgain"]).PerformClick();
-                    // Mono keeps the row selected before as well, so only the found cells are checked
-                    Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(idx => dgvResult[1, idx].Selected));
+                    tbxSearch.Text = "REPORT";
+                    typeof(Control).GetMethod("OnKeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(tbxSearch, new object[] { new KeyEventArgs(Keys.Enter) });
+                    Assert.Equal(0, dgvResult.SelectedCells.Cast<DataGridViewCell>().Single().RowIndex);
+                    bttSearchAgain.PerformClick();
+                    bttSearchAgain.PerformClick();
+                    DataGridViewCell dgvcFound = dgvResult.SelectedCells.Cast<DataGridViewCell>().Single();
+                    Assert.Equal(new[] { 3, 1 }, new[] { dgvcFound.RowIndex, dgvcFound.ColumnIndex });
                 }
             }
         }
