@@ -94,7 +94,7 @@ namespace DocUpdate
         private bool RefreshFilesScan(string[] lsContext)
         {
             FileRes eRes = null;
-            string[] lsDirectory = new string[0];
+            string[] lsDirectory = new string[3];
             // A fresh map for every scan, so an owner marked unknown during an earlier scan is
             // looked up again; it is cleared in the finally block.
             Program.dUnknownOwner = new Dictionary<string, string>();
@@ -359,8 +359,14 @@ namespace DocUpdate
                             if (!chbDontCacheNextFile.Checked)
                             {
                                 ButtonsDisable();
-                                sFilename = Program.cFilesCache.GetFile(sFilename);
-                                ButtonsEnable();
+                                try
+                                {
+                                    sFilename = Program.cFilesCache.GetFile(sFilename);
+                                }
+                                finally
+                                {
+                                    ButtonsEnable();
+                                }
                             }
 
                             // When configured, the checkbox goes back to its default after each

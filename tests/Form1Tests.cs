@@ -75,5 +75,25 @@ namespace DocUpdate.Tests
                 }
             }
         }
+
+        [Fact]
+        public void OpenWhoseCopyToTheCacheFailsLeavesTheControlsEnabled()
+        {
+            using (TestFolder tf = new TestFolder())
+            {
+                tf.WriteConfig("configFileLanguage;lang-eng.conf", "cacheDefaultOpenDirectly;0", "cacheDirectory;" + tf.Write("cache-is-a-file"));
+                WriteFiles(tf, "a.txt");
+                Assert.True(TestFolder.Init());
+
+                using (Form1 fMain = new Form1())
+                {
+                    fMain.Show();
+                    ((Button)fMain.Controls["bttOpenDoc"]).PerformClick();
+                    Assert.Contains("already exists", System.IO.File.ReadAllText(Log.sLogFile));
+                    Assert.True(fMain.Controls["bttRefresh"].Enabled);
+                    Assert.True(fMain.Controls["dgvResult"].Enabled);
+                }
+            }
+        }
     }
 }
