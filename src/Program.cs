@@ -235,20 +235,20 @@ namespace DocUpdate
                 // prefix contexts file with the contexts directory
                 for (int idx = 0; idx < Form1.lsCategory.Count; idx++)
                 {
-                    // check if there is no drive (using ':' character) and no UNC (using '\\')
-                    string sTmp = Form1.lsCategory[idx][1];
-                    // Relative paths (no drive colon, not UNC) are prefixed with the contexts
-                    // directory before variables are replaced, so the directory itself may contain
-                    // variables.
-                    if ((sTmp.IndexOf(':') == -1) && (!sTmp.StartsWith(@"\\")))
-                    {
-                        Form1.lsCategory[idx][1] = sCtxDir + sTmp;
-                    }
-
                     // fix final file name with variables
                     foreach (string[] sSpec in lsSpec)
                     {
                         Form1.lsCategory[idx][1] = Form1.lsCategory[idx][1].Replace(sSpec[0], sSpec[1]);
+                    }
+
+                    // check if there is no drive (using ':' character) and no UNC (using '\\')
+                    string sTmp = Form1.lsCategory[idx][1];
+                    // Relative paths (no drive colon, not UNC) are prefixed with the contexts
+                    // directory after variables are replaced, so a variable may give a drive or
+                    // UNC path.
+                    if ((sTmp.IndexOf(':') == -1) && (!sTmp.StartsWith(@"\\")))
+                    {
+                        Form1.lsCategory[idx][1] = sCtxDir + sTmp;
                     }
                 }
                 #endregion
@@ -413,7 +413,7 @@ namespace DocUpdate
                 // if date is like "2012-01-20 00:00:00Z", use the internal parser
                 if (sDateAuto.EndsWith("Z"))
                 {
-                    return DateTime.TryParseExact(sDateAuto, "u", CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out dtReturn);
+                    return DateTime.TryParseExact(sDateAuto, "u", CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal, out dtReturn);
                 }
 
                 // elsewhere, use a fallback

@@ -32,8 +32,9 @@ namespace DocUpdate.Tests
             using (TestFolder tf = new TestFolder())
             {
                 Environment.SetEnvironmentVariable("DOCUPDATE_TEST", "var");
+                Environment.SetEnvironmentVariable("DOCUPDATE_DRIVE", "D:\\ctx");
                 tf.WriteConfig("configFileLanguage;lang-eng.conf", "contextsDirectory;ctx-%DOCUPDATE_TEST%\\");
-                tf.Write("contexts.conf", "Relative;%DOCUPDATE_TEST%.conf;0-0-1 0:0:0", "Drive;C:\\a.conf", "Unc;\\\\host\\a.conf");
+                tf.Write("contexts.conf", "Relative;%DOCUPDATE_TEST%.conf;0-0-1 0:0:0", "Drive;C:\\a.conf", "Unc;\\\\host\\a.conf", "Variable;%DOCUPDATE_DRIVE%\\a.conf");
                 tf.Write("hidden-files.conf", "^~;\\.TMP$", "\\.bak$");
                 tf.Write("owners.conf", "HOST\\user;User Name");
 
@@ -42,6 +43,7 @@ namespace DocUpdate.Tests
                 Assert.Equal(new[] { "Relative", "ctx-var\\var.conf", "0-0-1 0:0:0" }, Form1.lsCategory[0]);
                 Assert.Equal("C:\\a.conf", Form1.lsCategory[1][1]);
                 Assert.Equal("\\\\host\\a.conf", Form1.lsCategory[2][1]);
+                Assert.Equal("D:\\ctx\\a.conf", Form1.lsCategory[3][1]);
 
                 Assert.Equal(2, FileRes.lreHidden.Count);
                 Assert.Equal(2, FileRes.lreHidden[0].Count);
@@ -82,7 +84,7 @@ namespace DocUpdate.Tests
             Assert.InRange((dtExpected - dtDate).TotalSeconds, 0, 5);
 
             Assert.True(Program.GetDate("2012-01-20 10:30:00Z", out dtDate));
-            Assert.Equal(new DateTime(2012, 1, 20, 10, 30, 0), dtDate);
+            Assert.Equal(new DateTime(2012, 1, 20, 10, 30, 0), dtDate.ToUniversalTime());
         }
 
         [Theory]
