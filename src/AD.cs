@@ -65,11 +65,11 @@ namespace DocUpdate
                 return false;
             }
 
-            if(!this.GetProperty(pcNtAccount, "FullName", out sProperties[0]))
+            if(!this.GetProperty(pcNtAccount, "FullName", ref sProperties[0]))
             {
                 return false;
             }
-            if (!this.GetProperty(pcNtAccount, "Description", out sProperties[1]))
+            if (!this.GetProperty(pcNtAccount, "Description", ref sProperties[1]))
             {
                 return false;
             }
@@ -84,10 +84,8 @@ namespace DocUpdate
         #endregion
 
         #region Mecanics
-        private bool GetProperty(PropertyCollection pcNtAccount, string sProperty, out string sValue)
+        private bool GetProperty(PropertyCollection pcNtAccount, string sProperty, ref string sValue)
         {
-            sValue = string.Empty;
-
             // is there a property ?
             if (!pcNtAccount.Contains(sProperty))
             {
